@@ -81,7 +81,7 @@ public class AdManager : MonoBehaviour {
 		yield return new WaitForSeconds (300);
 		eventData.Add ("10min", true);
 		Analytics.CustomEvent ("Duration", eventData);
-		yield return new WaitForSeconds (600);
+		yield return new WaitForSeconds (1200);
 		eventData.Add ("30min", true);
 		Analytics.CustomEvent ("Duration", eventData);
 	}
