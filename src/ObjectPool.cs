@@ -18,8 +18,7 @@ public class ObjectPool : MonoBehaviour
     public static ObjectPool instance;
     public GameObject[] objectPrefabs;
     /// <summary>
-    /// A full ring holds 13 balls, and the next game's first ball is taken before the last one is
-    /// back, so 16 copies never run dry.
+    /// At most 13 balls are out at once: a full ring, or twelve and the centre ball. 16 leaves room.
     /// </summary>
     public int amountToBuffer = 16;
 

@@ -47,6 +47,7 @@ namespace UnityEngine
                 Destroy(child.gameObject);
             go.transform.SetParent(null);
             PlayerLoop.objects.Remove(go);
+            PlayerLoop.StopInactive();
         }
 
         public static void DontDestroyOnLoad(Object target) { }
@@ -88,11 +89,16 @@ namespace UnityEngine
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 
-        /// <summary>An object that becomes active wakes its components and those of its children.</summary>
+        /// <summary>
+        /// An object that becomes active wakes its components and those of its children; one that
+        /// goes inactive stops their coroutines.
+        /// </summary>
         public void SetActive(bool value)
         {
             activeSelf = value;
             WakeAll();
+            if (!value)
+                PlayerLoop.StopInactive();
         }
 
         void WakeAll()
@@ -185,6 +191,8 @@ namespace UnityEngine
             }
         }
 
+        internal static void StopInactive() => coroutines.RemoveAll(c => !c.owner.gameObject.activeInHierarchy);
+
         internal static void Step(Coroutine c)
         {
             c.frame = frameCount;
@@ -212,12 +220,8 @@ namespace UnityEngine
                 }
             foreach (var c in coroutines.ToList())
             {
-                if (!coroutines.Contains(c) || c.frame == frameCount || Time.time < c.resumeAt || (c.www != null && !c.www.isDone))
-                    continue;
-                if (c.owner.gameObject.activeInHierarchy)
+                if (coroutines.Contains(c) && c.frame != frameCount && Time.time >= c.resumeAt && (c.www == null || c.www.isDone))
                     Step(c);
-                else
-                    coroutines.Remove(c);
             }
         }
     }
