@@ -25,7 +25,7 @@ namespace UnityEngine
                 map[c] = copy;
             // Copies the scripts' and parts' own fields; references to the original's parts point at the clone's.
             foreach (var (c, copy) in pairs)
-                for (var type = c.GetType(); type != typeof(MonoBehaviour) && type != typeof(Behaviour) && type != typeof(Component); type = type.BaseType)
+                for (var type = c.GetType(); type != typeof(MonoBehaviour) && type != typeof(Component); type = type.BaseType)
                     foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
                         var value = f.GetValue(c);
@@ -133,9 +133,7 @@ namespace UnityEngine
         }
     }
 
-    public class Behaviour : Component { }
-
-    public class MonoBehaviour : Behaviour
+    public class MonoBehaviour : Component
     {
         internal bool awoken, started;
 
@@ -212,7 +210,7 @@ namespace UnityEngine
             frameCount++;
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
-            foreach (var b in objects.ToList().Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<MonoBehaviour>()))
+            foreach (var b in objects.ToList().SelectMany(o => o.components.OfType<MonoBehaviour>()))
                 if (b.awoken && !b.started && b.gameObject.activeInHierarchy)
                 {
                     b.started = true;
@@ -305,7 +303,7 @@ namespace UnityEngine
     public static class QualitySettings { public static int vSyncCount; }
 
     /// <summary>An orthographic camera at the origin.</summary>
-    public class Camera : Behaviour
+    public class Camera : Component
     {
         public int pixelWidth, pixelHeight;
         public float orthographicSize = 5;
@@ -419,7 +417,7 @@ namespace UnityEngine
     public class AudioClip : Object { }
     public class Sprite : Object { }
 
-    public class AudioSource : Behaviour
+    public class AudioSource : Component
     {
         public void PlayOneShot(AudioClip clip) => Debug.Log("Sound: " + clip?.name);
     }
@@ -449,13 +447,13 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.UI
 {
-    public class Button : Behaviour
+    public class Button : Component
     {
         public bool interactable = true;
         public Events.UnityEvent onClick = new Events.UnityEvent();
     }
 
-    public class Image : Behaviour
+    public class Image : Component
     {
         public Color color;
         public Sprite sprite;
@@ -484,7 +482,7 @@ namespace UnityEngine.Analytics
 namespace TMPro
 {
     // Stand-in for TextMeshPro: text components that only hold their text.
-    public class TMP_Text : UnityEngine.Behaviour { public string text; }
+    public class TMP_Text : UnityEngine.Component { public string text; }
     public class TextMeshPro : TMP_Text { }
     public class TextMeshProUGUI : TMP_Text { }
 }
