@@ -59,7 +59,7 @@ static void Print(Scene s)
         Console.WriteLine("ring: " + string.Join("  ", Board.currentBalls.Select(ball => $"{ball.controller.tm.text}@{ball.currentAngle:0}")));
         Console.WriteLine("centre: " + (s.CentreBall?.tm.text ?? "-"));
         Console.WriteLine("buttons: " + string.Join(" ", Scene.GameButtons.Where(n => s.buttons[n].gameObject.activeInHierarchy).Select(n => s.buttons[n].interactable ? n : n + "(no clicks)")));
-        Console.WriteLine("sound icon: " + AudioManager.instance.audioImage.color);
+        Console.WriteLine("sound icon: " + s.audio.audioImage.color);
     }
     if (s.popups.Count > 0)
         Console.WriteLine("popups: " + string.Join(" | ", s.popups));
