@@ -64,11 +64,17 @@ public class AdManager : MonoBehaviour {
 
 	// закрывает все рекламы
 	public void CloseAllAds() {
-		StopAllCoroutines ();
+		StopCoroutine ("AdUpdate");
 		if (banner!=null) {
 			banner.Hide ();
 			banner.Destroy ();
 		}
+		if (inter!=null) {
+			inter.OnAdClosed -= OnInterClosed;
+			inter.OnAdLoaded -= OnInterLoaded;
+			inter.Destroy ();
+		}
+		EnableInter ();
 		board.removeAds.SetActive (false);
 	}
 
@@ -100,7 +106,7 @@ public class AdManager : MonoBehaviour {
 			addButton.interactable = false;
 			undoButton.interactable = false;
 		}
-		StartCoroutine (AdUpdate ());
+		StartCoroutine ("AdUpdate");
 	}
 
 	// запрашивает баннер
@@ -140,7 +146,7 @@ public class AdManager : MonoBehaviour {
 		inter.Destroy ();
 		RequestInterstitial ();
 		interClosed = false;
-		StartCoroutine (AdUpdate ());
+		StartCoroutine ("AdUpdate");
 	}
 
 	// включает кнопки добавления шаров и шага назад

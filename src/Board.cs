@@ -319,7 +319,7 @@ public class Board : MonoBehaviour
 
         // After three spawns once the ring holds more than two balls, the next spawn is a plus
         // ball, marked by the number -1.
-        if (addBallCounter > 1)
+        if (addBallCounter > 2)
         {
             unity = false;
             addBallCounter = 0;
@@ -882,6 +882,8 @@ public class Board : MonoBehaviour
             {
                 action(true);
             }
+
+            www.Dispose();
         }
     }
 }

@@ -1,5 +1,6 @@
-// Stand-in for the mobile ads SDK: every request loads at once, and an interstitial that is shown
-// is closed straight away, as a player would close it. Nothing is displayed; each step is logged.
+// Stand-in for the mobile ads SDK: an interstitial loads five seconds after its request, as over a
+// network, and one that is shown is closed straight away, as a player would close it. Nothing is
+// displayed; each step is logged.
 using System;
 using UnityEngine;
 
@@ -41,8 +42,11 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            loaded = true;
-            OnAdLoaded?.Invoke(this, EventArgs.Empty);
+            PlayerLoop.After(5, () =>
+            {
+                loaded = true;
+                OnAdLoaded?.Invoke(this, EventArgs.Empty);
+            });
         }
 
         public bool IsLoaded() => loaded;

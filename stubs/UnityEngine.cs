@@ -138,16 +138,25 @@ namespace UnityEngine
         internal bool awoken, started;
 
         /// <summary>Runs the routine up to its first yield; the player loop resumes it.</summary>
-        public void StartCoroutine(IEnumerator routine)
+        public void StartCoroutine(IEnumerator routine) => Run(routine, null);
+
+        /// <summary>Starts the named coroutine method; StopCoroutine with that name stops it.</summary>
+        public void StartCoroutine(string methodName)
         {
-            var c = new PlayerLoop.Coroutine { owner = this, routine = routine };
+            var method = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            Run((IEnumerator)method.Invoke(this, null), methodName);
+        }
+
+        void Run(IEnumerator routine, string name)
+        {
+            var c = new PlayerLoop.Coroutine { owner = this, routine = routine, name = name };
             PlayerLoop.coroutines.Add(c);
             PlayerLoop.Step(c);
         }
 
-        public void StopAllCoroutines()
+        public void StopCoroutine(string methodName)
         {
-            PlayerLoop.coroutines.RemoveAll(c => c.owner == this);
+            PlayerLoop.coroutines.RemoveAll(c => c.owner == this && c.name == methodName);
         }
     }
 
@@ -158,6 +167,7 @@ namespace UnityEngine
         {
             public MonoBehaviour owner;
             public IEnumerator routine;
+            public string name;
             public int frame;
             public float resumeAt;
             public WWW www;
@@ -165,13 +175,18 @@ namespace UnityEngine
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
+        static readonly List<(float at, Action action)> callbacks = new List<(float, Action)>();
         static int frameCount;
+
+        /// <summary>Calls the action on the first frame that many seconds from now, as a service's answer would come.</summary>
+        internal static void After(float seconds, Action action) => callbacks.Add((Time.time + seconds, action));
 
         /// <summary>Throws the scene away, as loading a new one in a new process would.</summary>
         public static void Reset()
         {
             objects.Clear();
             coroutines.Clear();
+            callbacks.Clear();
             Time.time = 0;
         }
 
@@ -204,7 +219,7 @@ namespace UnityEngine
             c.www = wait as WWW;
         }
 
-        /// <summary>Runs one frame of the given length: pending Start calls, then the coroutines that are due.</summary>
+        /// <summary>Runs one frame of the given length: pending Start calls, the services' answers, then the coroutines that are due.</summary>
         public static void RunFrame(float deltaTime)
         {
             frameCount++;
@@ -216,6 +231,11 @@ namespace UnityEngine
                     b.started = true;
                     Call(b, "Start");
                 }
+            foreach (var callback in callbacks.Where(c => Time.time >= c.at).ToList())
+            {
+                callbacks.Remove(callback);
+                callback.action();
+            }
             foreach (var c in coroutines.ToList())
             {
                 if (coroutines.Contains(c) && c.frame != frameCount && Time.time >= c.resumeAt && (c.www == null || c.www.isDone))
@@ -382,7 +402,7 @@ namespace UnityEngine
     }
 
     /// <summary>A real HTTP GET. WWW_BASE_URL, when set, replaces the address's scheme and host.</summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         readonly Task<string> request;
@@ -410,6 +430,9 @@ namespace UnityEngine
 
         public bool isDone => request.IsCompleted;
         public string error => request.Result;
+
+        /// <summary>Nothing is held once the request has finished.</summary>
+        public void Dispose() { }
     }
 
     public class HideInInspector : Attribute { }

@@ -59,10 +59,12 @@ public abstract class GameTest : IDisposable
         scene = Scene.Build();
     }
 
+    /// <summary>Starts a new scene and waits until the first interstitial has loaded, which frees undo and add.</summary>
     protected void Launch()
     {
         NewScene();
         Assert.True(scene.Start());
+        scene.Wait(5);
     }
 
     /// <summary>Gives the centre ball a number (-1 for a plus ball) and drops it at that angle.</summary>

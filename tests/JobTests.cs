@@ -178,14 +178,18 @@ public class JobTests : GameTest
     [Fact]
     public void AdsLoadAndTheInterstitialShowsAfterUndoAndLoadsAgain()
     {
-        Launch();
+        NewScene();
+        Assert.True(scene.Start());
         Assert.Contains("Ads: banner loaded", log.ToString());
+        Assert.False(scene.buttons["add"].interactable || scene.buttons["undo"].interactable);
+        scene.Wait(5);
         Assert.True(scene.buttons["add"].interactable && scene.buttons["undo"].interactable);
         Drop(2, 0);
         Drop(3, 180);
         scene.Click("undo");
         scene.Click("yes");
         Assert.Single(log.ToString().Split('\n'), l => l.StartsWith("Ads: interstitial shown"));
+        scene.Wait(5);
         scene.Click("add");
         scene.Click("yes");
         Assert.Equal(2, log.ToString().Split('\n').Count(l => l.StartsWith("Ads: interstitial shown")));
@@ -194,7 +198,8 @@ public class JobTests : GameTest
     [Fact]
     public void RemoveAdsOnlyOnceTheStoreSaysBought()
     {
-        Launch();
+        NewScene();
+        Assert.True(scene.Start());
         scene.Click("removeads");
         scene.Click("yes");
         scene.Click("restore");
@@ -202,12 +207,15 @@ public class JobTests : GameTest
         Assert.Contains("Purchase failed", log.ToString());
         Assert.False(Board.adsRemoved);
         Assert.True(board.removeAds.activeInHierarchy);
+        Assert.False(scene.buttons["add"].interactable || scene.buttons["undo"].interactable);
         UnityPurchasing.MarkBoughtForTest(PurchaseManager.removeAdsId);
         scene.Click("restore");
         scene.Click("yes");
         Assert.Equal("PREMIUM", board.connectionTitle.text);
         Assert.False(board.removeAds.activeInHierarchy || board.restoreAds.activeInHierarchy);
         Assert.Contains("Ads: banner destroyed", log.ToString());
+        scene.Wait(5);
+        Assert.True(scene.buttons["add"].interactable && scene.buttons["undo"].interactable);
         GoOffline();
         log.GetStringBuilder().Clear();
         Launch();

@@ -13,7 +13,7 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void EveryThirdSpawnIsAPlusOnceTheRingHoldsMoreThanTwo()
+    public void AfterThreeSpawnsOnceTheRingHoldsMoreThanTwoComesAPlus()
     {
         Launch();
         Drop(3, 0);
@@ -25,6 +25,8 @@ public class RuleTests : GameTest
         var number = scene.CentreBall.thisBall.number;
         Assert.InRange(number, 3, 8);
         Drop(4, 300);
+        Assert.False(scene.CentreBall.thisBall.plus);
+        Drop(4, 330);
         Assert.True(scene.CentreBall.thisBall.plus);
     }
 
