@@ -141,11 +141,7 @@ namespace UnityEngine
         public void StartCoroutine(IEnumerator routine) => Run(routine, null);
 
         /// <summary>Starts the named coroutine method; StopCoroutine with that name stops it.</summary>
-        public void StartCoroutine(string methodName)
-        {
-            var method = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            Run((IEnumerator)method.Invoke(this, null), methodName);
-        }
+        public void StartCoroutine(string methodName) => Run((IEnumerator)PlayerLoop.Call(this, methodName), methodName);
 
         void Run(IEnumerator routine, string name)
         {
@@ -190,9 +186,9 @@ namespace UnityEngine
             Time.time = 0;
         }
 
-        static void Call(MonoBehaviour b, string method)
+        internal static object Call(MonoBehaviour b, string method)
         {
-            b.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(b, null);
+            return b.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(b, null);
         }
 
         internal static void Wake(Component c)
