@@ -15,13 +15,13 @@ public class Ball : IComparable {
 	public BallControl controller; // контроллер шара
 
 	// главный конструктор
-	public Ball (int initNumber, int countedTimes, bool isPlus, bool controlled, float angle, BallControl ball) {
+	public Ball (int initNumber, int countedTimes, bool isPlus, bool isChecked, float angle, BallControl ballControl) {
 		plus = isPlus;
-		ifChecked = controlled;
+		ifChecked = isChecked;
 		currentAngle = angle;
 		sumCount = countedTimes;
 		number = initNumber;
-		controller = ball;
+		controller = ballControl;
 		controller.thisBall = this;
 	}
 
