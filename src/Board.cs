@@ -315,18 +315,18 @@ public class Board : MonoBehaviour
             WarnMessage("LAST SLOT!");
         }
 
-        bool unity;
+        bool numberBall;
 
         // After three spawns once the ring holds more than two balls, the next spawn is a plus
         // ball, marked by the number -1.
         if (addBallCounter > 2)
         {
-            unity = false;
+            numberBall = false;
             addBallCounter = 0;
         }
         else
         {
-            unity = true;
+            numberBall = true;
 
             if (currentBalls.Count > 2)
                 addBallCounter += 1;
@@ -337,7 +337,6 @@ public class Board : MonoBehaviour
         if (currentBalls.Count > 3)
         {
             List<int> numbers = new List<int>();
-            numbers.Clear();
 
             for (int i = 0; i < currentBalls.Count; i++)
             {
@@ -352,7 +351,7 @@ public class Board : MonoBehaviour
             maxBall = numbers[numbers.Count - 1];
         }
 
-        if (!unity)
+        if (!numberBall)
         {
             var num = -1;
             var go = oPool.GetObjectForTypeInt(Type.board, true);
