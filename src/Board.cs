@@ -724,15 +724,15 @@ public class Board : MonoBehaviour
         // temp dan balls a dön
         for (int i = 0; i < tempBalls.Count; i++)
         {
-            var nums = tempBalls[i].number;
-            var gos = oPool.GetObjectForTypeInt(Type.board, true);
-            var ballCtrls = gos.GetComponent<BallControl>();
-            ballCtrls.transform.SetParent(transform);
-            ballCtrls.transform.position = Vector3.zero;
-            Ball balls = new Ball(nums, 0, tempBalls[i].plus, false, tempBalls[i].currentAngle, ballCtrls);
-            ballCtrls.thisBall = balls;
-            ballCtrls.Initialize();
-            PlaceTempBalls(ballCtrls, AngleToVector(tempBalls[i].currentAngle));
+            var savedNum = tempBalls[i].number;
+            var savedGo = oPool.GetObjectForTypeInt(Type.board, true);
+            var savedCtrl = savedGo.GetComponent<BallControl>();
+            savedCtrl.transform.SetParent(transform);
+            savedCtrl.transform.position = Vector3.zero;
+            Ball savedBall = new Ball(savedNum, 0, tempBalls[i].plus, false, tempBalls[i].currentAngle, savedCtrl);
+            savedCtrl.thisBall = savedBall;
+            savedCtrl.Initialize();
+            PlaceTempBalls(savedCtrl, AngleToVector(tempBalls[i].currentAngle));
         }
 
         // Takes away the points scored by the drop being undone.
